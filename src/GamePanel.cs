@@ -527,14 +527,13 @@ public class GamePanel : MonoBehaviour
             int row = i / map_xml_data_.width;
             int col = i % map_xml_data_.width;
             GRIDLAYER_INDEX layerIndex = GRIDLAYER_INDEX.GRIDOBJ;
-            // The prefab tag picks the layer. The tag is read before the null check below, so a
-            // null prefab slot would throw here.
-            if (prefeb.tag == "Fence")
+            // The prefab tag picks the layer; a null prefab slot (a blank cell) has none.
+            if (prefeb && prefeb.tag == "Fence")
             {
                 layerIndex = GRIDLAYER_INDEX.FENCE;
                 FenceCount += 1;
             }
-            else if (prefeb.tag == "Bunny")
+            else if (prefeb && prefeb.tag == "Bunny")
             {
                 layerIndex = GRIDLAYER_INDEX.BUNNY;
             }

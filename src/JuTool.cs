@@ -16,6 +16,27 @@ public class PathSegment
     }
 }
 
+public class AStarNode
+{
+    public SelectBtnPos pos;
+    public float G;
+    public float H;
+    public float F;
+    public AStarNode parent;
+}
+
+public class AStarPathSeg
+{
+    public SelectBtnPos Start;
+    public SelectBtnPos End;
+
+    public AStarPathSeg(SelectBtnPos start, SelectBtnPos end)
+    {
+        this.Start = start;
+        this.End = end;
+    }
+}
+
 internal class AStarNodeComparer : IEqualityComparer<AStarNode>
 {
     public bool Equals(AStarNode b1, AStarNode b2)
