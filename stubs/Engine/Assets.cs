@@ -81,6 +81,15 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
             new AnimatorStateInfo { normalizedTime = Length > 0 ? m_Time : Math.Max(m_Time, 1f) };
 
+        // Comes alive in its default state, the first clip of its controller.
+        void OnEnable()
+        {
+            if (CurrentState == null && m_Controller?.animationClips?.Length > 0)
+            {
+                CurrentState = m_Controller.animationClips[0].name;
+            }
+        }
+
         void Update()
         {
             float len = Length;
