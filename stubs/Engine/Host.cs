@@ -54,6 +54,9 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            // Frames are paced to at most one a millisecond of real time, so a worker thread (the hint
+            // solver) gets real time to run while game time passes, as on a device.
+            System.Threading.Thread.Sleep(1);
             frame++;
             while (pendingStart.Count > 0)
             {
