@@ -12,8 +12,8 @@ public class GameFixture : IDisposable
 {
     public readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "bunny-tests-" + Guid.NewGuid().ToString("N") + ".txt");
 
-    // What the first 6 s showed: the Loading scene at 2 s, then the first-run values and Home at 6 s.
-    public readonly string LoadingAt2s;
+    // What the first 6 s showed: the Loading scene at 2 s and 3.5 s, then the first-run values and Home at 6 s.
+    public readonly string LoadingAt2s, LoadingAt35s;
     public readonly int SeededCoins, SeededHints, SeededLives, SeededLevel, SeededPackage;
     public readonly string HomeAt6s;
     public readonly string ActiveSceneAt6s;
@@ -28,7 +28,8 @@ public class GameFixture : IDisposable
         SeededLives = gc.LifeCount;
         SeededLevel = gc.FinishLevel;
         SeededPackage = gc.FinishPackage;
-        HomeAt6s = Play.Run("wait 4", "show");
+        LoadingAt35s = Play.Run("wait 1.5", "show Canvas/Text");
+        HomeAt6s = Play.Run("wait 2.5", "show");
         ActiveSceneAt6s = Host.ActiveSceneName;
     }
 

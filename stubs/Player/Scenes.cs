@@ -42,12 +42,10 @@ static class UI
         return go;
     }
 
-    // An Animator with 0.5 s clips, playing the first one.
+    // An Animator with 0.5 s clips; the first is its default state.
     public static Animator Anim(GameObject go, params string[] clips)
     {
-        Animator a = Tree.Anim(go, 0.5f, clips);
-        a.Play(clips[0]);
-        return a;
+        return Tree.Anim(go, 0.5f, clips);
     }
 
     public static void Cloud(GameObject parent, string name, float x, float y, float dx)
