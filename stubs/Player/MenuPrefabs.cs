@@ -48,7 +48,7 @@ static class MenuPrefabs
         UI.Btn(top, "PauseButton");
         UI.Btn(top, "RecoverButton");
         Button hints = UI.Btn(top, "HintsButton");
-        Tree.Anim(hints.gameObject, 0.5f, "in_game_menu_hints_ray", "Empty");
+        Tree.Anim(hints.gameObject, 0.5f, "Empty", "in_game_menu_hints_ray");
         UI.Txt(hints.gameObject, "Text");
         return go;
     }
