@@ -415,7 +415,7 @@ namespace UnityEngine
             }
             if (!owner.gameObject.activeInHierarchy || owner.m_Destroyed)
             {
-                Debug.LogError("Coroutine couldn't be m_Started because the the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
             var c = new Coroutine(owner, routine);
