@@ -28,11 +28,6 @@ namespace DG.Tweening
             return ease == Ease.Linear ? t : 1f - (1f - t) * (1f - t);
         }
 
-        internal static Vector3 Lerp(Vector3 a, Vector3 b, float t)
-        {
-            return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        }
-
         internal static Tweener Add(Tweener tween)
         {
             if (!hooked)
@@ -65,7 +60,7 @@ namespace DG.Tweening
                 tween.elapsed += Time.deltaTime;
                 if (tween.elapsed < tween.duration)
                 {
-                    tween.set(Lerp(tween.from, tween.to, Evaluate(tween.ease, tween.elapsed / tween.duration)));
+                    tween.set(Vector3.Lerp(tween.from, tween.to, Evaluate(tween.ease, tween.elapsed / tween.duration)));
                     continue;
                 }
                 tweens.Remove(tween);
@@ -180,7 +175,7 @@ namespace DG.Tweening
             }
             elapsed = (elapsed + Time.deltaTime) % (2f * duration);
             float t = elapsed < duration ? elapsed / duration : 2f - elapsed / duration;
-            transform.localPosition = DOTween.Lerp(start, new Vector3(start.x + endOffset.x, start.y + endOffset.y, start.z + endOffset.z), DOTween.Evaluate(Ease.OutQuad, t));
+            transform.localPosition = Vector3.Lerp(start, start + endOffset, DOTween.Evaluate(Ease.OutQuad, t));
         }
 
         public void DOPause()
