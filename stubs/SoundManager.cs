@@ -1,5 +1,4 @@
 // Stand-in for SoundManagerPro's SoundManager and SoundConnection (a plain sound device that only keeps what plays).
-using System.Collections.Generic;
 using UnityEngine;
 
 public class SoundConnection
@@ -23,7 +22,6 @@ public static class SoundManager
     public static float MusicVolume { get; private set; } = 1f;
     public static float SFXVolume { get; private set; } = 1f;
     public static string LastSFX { get; private set; }
-    public static List<string> PlayingSFX { get; } = new List<string>();
 
     public static void SetVolumeMusic(float volume)
     {
@@ -55,12 +53,11 @@ public static class SoundManager
         if (SFXVolume > 0f)
         {
             LastSFX = clipName;
-            PlayingSFX.Add(clipName);
         }
     }
 
     public static void StopSFX()
     {
-        PlayingSFX.Clear();
+        // nothing keeps sounding here: only the last name is kept
     }
 }

@@ -93,11 +93,6 @@ public static class ZPlayerPrefs
         return defaultValue;
     }
 
-    public static float GetFloat(string name, float defaultValue = 0f)
-    {
-        return float.TryParse(GetString(name, null), NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
-    }
-
     public static void Save()
     {
         PlayerPrefs.Save();

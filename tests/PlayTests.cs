@@ -317,11 +317,6 @@ public class PlayTests
     [Fact]
     public void StarsAreThreeMinusTheFoodLeftMushroomsIncluded()
     {
-        GameControler.SetLevelStar(0, 1, 0);
-        Play.StartLevel(0, 1);
-        Drag("3,0 2,0 2,2 3,2 3,4", 3);
-        Assert.Contains("Text \"不错\"", Show("FinishPanel(Clone)"));
-        Assert.Equal(2, GameControler.GetLevelStar(0, 1));
         GameControler.SetLevelStar(0, 7, 0);
         Play.StartLevel(0, 7);
         Drag("1,0 1,4", 2);

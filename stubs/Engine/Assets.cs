@@ -10,10 +10,6 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        public TextAsset()
-        {
-        }
-
         public TextAsset(string text) => this.text = text;
 
         public string text { get; internal set; }
@@ -29,10 +25,6 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        public AnimationClip()
-        {
-        }
-
         public AnimationClip(string name, float length)
         {
             this.name = name;
@@ -181,8 +173,7 @@ namespace UnityEngine
                         if (f.Length == 3)
                         {
                             string k = Unescape(f[0]), v = Unescape(f[2]);
-                            data[k] = f[1] == "int" ? int.Parse(v, CultureInfo.InvariantCulture)
-                                : f[1] == "float" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+                            data[k] = f[1] == "int" ? int.Parse(v, CultureInfo.InvariantCulture) : (object)v;
                         }
                     }
                 }
@@ -190,14 +181,9 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) => data.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => data.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => data.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => data[key] = value;
-        public static void SetFloat(string key, float value) => data[key] = value;
         public static void SetString(string key, string value) => data[key] = value ?? "";
-        public static bool HasKey(string key) => data.ContainsKey(key);
-        public static void DeleteKey(string key) => data.Remove(key);
-        public static void DeleteAll() => data.Clear();
 
         public static void Save()
         {
@@ -208,8 +194,8 @@ namespace UnityEngine
             var sb = new StringBuilder();
             foreach (KeyValuePair<string, object> kv in data)
             {
-                string type = kv.Value is int ? "int" : kv.Value is float ? "float" : "string";
-                string v = kv.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+                string type = kv.Value is int ? "int" : "string";
+                string v = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
                 sb.Append(Escape(kv.Key)).Append('\t').Append(type).Append('\t').Append(Escape(v)).Append('\n');
             }
             string dir = Path.GetDirectoryName(Path.GetFullPath(filePath));

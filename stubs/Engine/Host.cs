@@ -544,14 +544,11 @@ namespace UnityEngine
 
         public bool allowSceneActivation { get; set; } = true;
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0.9f;
     }
 
     public static class Time
     {
-        public static float time => (float)Host.Now;
         public static float deltaTime => Host.FrameTime;
-        public static int frameCount => (int)Host.frame;
     }
 }
 

@@ -55,13 +55,7 @@ namespace UnityEngine
             go.keep = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
-
-        public static Object Instantiate(Object original) => Clone(original, null);
-
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent);
 
         static Object Clone(Object original, Transform parent)
         {
@@ -220,10 +214,6 @@ namespace UnityEngine
         internal bool active = true, inert, keep;
         readonly RectTransform m_Transform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -245,8 +235,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (m_Transform.parent is null || m_Transform.parent.gameObject.activeInHierarchy);
-
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -295,8 +283,6 @@ namespace UnityEngine
             }
             return default;
         }
-
-        public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
 
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
@@ -425,12 +411,7 @@ namespace UnityEngine
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject?.transform;
         public override string name { get => m_GameObject?.name; set => m_GameObject.name = value; }
-        public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
-
-        public bool CompareTag(string t) => m_GameObject.tag == t;
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
         public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
@@ -456,8 +437,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => m_Enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -465,10 +444,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
 
         public void StopCoroutine(IEnumerator routine) => Host.StopCoroutines(c => c.owner == this && ReferenceEquals(c.routine, routine));
-
-        public void StopCoroutine(Coroutine routine) => Host.StopCoroutines(c => c == routine);
-
-        public void StopAllCoroutines() => Host.StopCoroutines(c => c.owner == this);
 
         public void Invoke(string methodName, float time) => Host.AddInvoke(this, methodName, time);
     }

@@ -1,11 +1,10 @@
 // Stand-in for Unity's UnityEngine.Transform and RectTransform (engine not available outside Unity).
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform m_Parent;
@@ -13,7 +12,6 @@ namespace UnityEngine
         Quaternion m_Rotation = Quaternion.identity;
 
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
-        public Transform root => m_Parent is null ? this : m_Parent.root;
         public int childCount => children.Count;
         public Vector3 localPosition { get => m_Position; set => m_Position = value; }
         public Quaternion localRotation { get => m_Rotation; set => m_Rotation = value; }
@@ -134,18 +132,6 @@ namespace UnityEngine
             return t;
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; !(t is null); t = t.m_Parent)
-            {
-                if (ReferenceEquals(t, p))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         List<Transform> Siblings => m_Parent?.children ?? Host.roots.Select(g => g.transform).ToList();
 
         public int GetSiblingIndex() => Siblings.IndexOf(this);
@@ -161,12 +147,6 @@ namespace UnityEngine
             m_Parent.children.Remove(this);
             m_Parent.children.Insert(System.Math.Clamp(index, 0, m_Parent.children.Count), this);
         }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
 
     public class RectTransform : Transform

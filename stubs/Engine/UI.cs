@@ -12,7 +12,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
 
         public void Invoke()
@@ -42,12 +41,10 @@ namespace UnityEngine.EventSystems
         public GameObject pointerEnter { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
     }
 
     public class AxisEventData : BaseEventData
     {
-        public Vector2 moveVector { get; set; }
     }
 
     public interface IEventSystemHandler
@@ -72,11 +69,6 @@ namespace UnityEngine.EventSystems
     public interface IPointerExitHandler : IEventSystemHandler
     {
         void OnPointerExit(PointerEventData eventData);
-    }
-
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
     }
 
     public interface IBeginDragHandler : IEventSystemHandler
@@ -119,21 +111,13 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent
         {
         }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (isActiveAndEnabled)
-            {
-                onClick.Invoke();
-            }
-        }
     }
 
     public abstract class Graphic : UIBehaviour

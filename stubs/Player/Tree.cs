@@ -30,10 +30,4 @@ static class Tree
         animator.runtimeAnimatorController = new RuntimeAnimatorController(clipNames.Select(c => new AnimationClip(c, length)).ToArray());
         return animator;
     }
-
-    public static GameObject Find(GameObject root, string path)
-    {
-        Transform t = root.transform.Find(path);
-        return t == null ? null : t.gameObject;
-    }
 }
