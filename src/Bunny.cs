@@ -597,10 +597,10 @@ public class Bunny : MonoBehaviour
             gamePanel.IsSpeedUp = true;
 
             // Empty selection means every tile was consumed and only the hole step is left, using
-            // the hole data saved by StartEating.
+            // the hole data saved by StartEating; its move into the hole is cut short.
             if (selObjList.Count == 0)
             {
-
+                transform.DOKill();
                 EnterHole(CurDir, HoleType, holeList, HolePos);
 
             }
@@ -695,7 +695,9 @@ public class Bunny : MonoBehaviour
             {
                 if (it.GetComponent<Eating>().HoldType == hole_type && it.GetComponent<SelectButton>().Pos != hole_pos)
                 {
-                    return StartCoroutine(ExitFromTunnel(it));
+                    // Held like a running speed-up, so a request during the exit starts no second one.
+                    SpeedUpEatingCoroutine = ExitFromTunnel(it);
+                    return StartCoroutine(SpeedUpEatingCoroutine);
                 }
             }
 

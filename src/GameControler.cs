@@ -1,6 +1,7 @@
 using DG.Tweening;
 using GoogleMobileAds.Api;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using UnityEngine;
@@ -70,7 +71,7 @@ public class GameControler : Singleton<GameControler>
 
     private bool hasReward;
 
-    private Queue<Action> callbackQueue = new Queue<Action>();
+    private ConcurrentQueue<Action> callbackQueue = new ConcurrentQueue<Action>();
 
     public Dictionary<int, TileXmlData> TileXmlDic = new Dictionary<int, TileXmlData>();
 
@@ -437,11 +438,12 @@ public class GameControler : Singleton<GameControler>
 
     private void Update()
     {
-        // Drains every queued callback each frame. The queue is not locked, so enqueue and dequeue
+        // Drains every queued callback each frame. The queue is thread-safe, so enqueue and dequeue
         // can run on different threads.
-        while (this.callbackQueue.Count > 0)
+        Action callback;
+        while (this.callbackQueue.TryDequeue(out callback))
         {
-            this.callbackQueue.Dequeue()();
+            callback();
         }
     }
 

@@ -1027,13 +1027,14 @@ public class GamePanel : MonoBehaviour
     /// <summary>
     /// Must run before StartSelectPath. It builds the solver's snapshot: the food grid, bunny
     /// positions and eaten flags indexed by bunny type, tunnel pairs, food counts and the fence
-    /// grid. Recover is skipped while IsMoving is true, and IsMoving is set true just before it.
+    /// grid. Recover runs before IsMoving is set true, which would skip it, so a drag left on the
+    /// board is cleared.
     /// </summary>
     public void SelectPathInit()
     {
         FindingAndBunnyMoving = false;
-        IsMoving = true;
         Recover();
+        IsMoving = true;
         // SelPathBunnyPos has 4 slots, one per bunny type. Types beyond index 3 would fall outside
         // it.
         Array.Clear(SelPathBunnyPos, 0, SelPathBunnyPos.Length);
@@ -1749,7 +1750,7 @@ public class GamePanel : MonoBehaviour
         {
             for (int i = 0; i < item.Count; i++)
             {
-                if (i == 0 && pathList.Count > 0 && SelectBtnPosComparer.Comp.Equals(pathList[pathList.Count - 1], item[0]))
+                if (i == 0 && pathList.Count > 0 && SelectBtnPosComparer.Comp.Equals(pathList[0], item[0]))
                 {
                     continue;
                 }

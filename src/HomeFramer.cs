@@ -4,11 +4,12 @@ using UnityEngine;
 using DG.Tweening;
 
 /// <summary>
-/// Moves the farmer back and forth forever while the object is active.
+/// Moves the farmer back and forth forever while the object is active; the run starts again
+/// each time the object is re-activated.
 /// </summary>
 public class HomeFramer : MonoBehaviour
 {
-    void Start()                             //初始化函数，继承至MonoBehaviour类
+    void OnEnable()                          //初始化函数，继承至MonoBehaviour类
     {
         StartCoroutine(FarmerRun());            //主函数中调用协程
     }

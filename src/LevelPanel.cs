@@ -16,7 +16,8 @@ public class LevelPanel : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Builds one page per 25 levels of the package and sizes the scroll content to fit them.
+    /// Builds one page per 25 levels of the package, a last partial page included, and sizes the
+    /// scroll content to fit them.
     /// </summary>
     public void InitLevelPanel(int package, List<LevelXmlData> level_xml_data)
     {
@@ -24,7 +25,7 @@ public class LevelPanel : MonoBehaviour {
         LevelPageJson packageJson = LevelPageData[package];//LevelPageData是一个List<LevelPageJson>列表。
 
         //计算页数
-        int pageNum = packageJson.totalLv / 25;
+        int pageNum = (packageJson.totalLv + 24) / 25;
         List<GameObject> pageList = new List<GameObject>();//列表对象
 
         //加载页数

@@ -211,7 +211,7 @@ public class LevelSelectPanel : MonoBehaviour
 
     /// <summary>
     /// Requests the solver to stop and drops the thread reference without waiting for it. The
-    /// coroutine still holds the old thread and finishes its own cleanup when the thread ends.
+    /// coroutine still holds the old thread and, once it ends, leaves without playing its result.
     /// </summary>
     void StopHintThread()
     {
@@ -236,6 +236,10 @@ public class LevelSelectPanel : MonoBehaviour
         while(t.IsAlive)
         {
             yield return null;
+        }
+        if (HintThread != t)
+        {
+            yield break;
         }
         yield return GP.BunnyMoveByHint();
         hints_button.enabled=true;

@@ -37,8 +37,8 @@ public class Life : MonoBehaviour
             long refreshTime = GameControler.Instance.LifeRefreshTime;
             long now_second = System.DateTime.Now.Ticks / 10000000;
             // Seconds left until the next life in a 900-second cycle, e.g. 200 s since refresh
-            // gives 700; exactly 900 s elapsed gives 0, so the inner loop is skipped.
-            int second = (int)((900 - (now_second - refreshTime)) % 900);
+            // gives 700; 0 s or exactly 900 s elapsed gives a full 900.
+            int second = (int)(900 - (now_second - refreshTime) % 900);
             while (second > 0)
             {
                 transform.Find("Text").GetComponent<Text>().text = "距获得下一条命还有" + SecondToString(second);

@@ -34,11 +34,11 @@ public class ScrollViewChildOnCenter : UUICenterOnChild
         Image backImage = backGroundObj.GetComponent<Image>();
         if (backImage.sprite != pkg.BackGround)
         {
-            // Fades to half alpha, swaps the sprite, then fades back to full, taking 0.2 s
-            // overall.
+            // Fades to half alpha, swaps in the sprite of the page selected by then, then fades
+            // back to full, taking 0.2 s overall.
             backImage.DOFade(0.5f, 0.1f).OnComplete(() =>
             {
-                ChangeBgSprite(pkg.BackGround, backImage);
+                ChangeBgSprite(currentSel.GetComponent<Package>().BackGround, backImage);
             }).SetEase(Ease.Linear);
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -39,6 +40,26 @@ public class ExtraTests
         string hints = Lsp + "/TopMenu/HintsButton";
         Button button = Game.Find(hints).GetComponent<Button>();
         Assert.Equal("3", Game.Find(hints + "/Text").GetComponent<Text>().text);
+        // A pause once the solver has its path drops the hint: nothing is played or spent. When the
+        // solver ends before its first poll the hint plays at once; that try is undone and repeated.
+        FieldInfo field = typeof(LevelSelectPanel).GetField("HintThread", BindingFlags.Instance | BindingFlags.NonPublic);
+        Thread solver = null;
+        for (int i = 0; i < 100 && solver == null; i++)
+        {
+            Play.Run("click " + hints);
+            Assert.True(WaitFor(() => field.GetValue(LevelSelectPanel.instance) != null, 10, 1 / 30f));
+            if (GC.Hints == 3)
+            {
+                solver = (Thread)field.GetValue(LevelSelectPanel.instance);
+                continue;
+            }
+            Assert.True(WaitFor(() => button.enabled, 10));
+            GC.Hints = 3;
+            Play.Run("click " + Lsp + "/TopMenu/RecoverButton", "wait 0.5");
+        }
+        solver.Join();
+        Play.Run("send " + Lsp + " OnPauseBtnClick", "wait 0.5", "click " + Lsp + "/PausePanel(Clone)/NextLevelButton", "wait 0.5");
+        Assert.Equal(3, GC.Hints);
         Assert.Equal("", Play.Run("click " + hints));
         Assert.Equal(hints + " is disabled", Play.Run("click " + hints));
         Assert.True(WaitFor(() => button.enabled && GC.Hints == 2, 300));

@@ -113,6 +113,9 @@ public class MenuTests
             Assert.Equal("", Play.Run("click Canvas/SettingPanel/Content/HomeBtn", "wait 0.5"));
             Assert.False(On(home, "SettingPanel"));
             AssertDecor(home, true);
+            // The farmer runs again once the panel is closed.
+            Play.Run("wait 7");
+            Assert.InRange(home.Find("Main/Farmer").localPosition.x, 50f, 150f);
             // Reopening after a close (which left Content at scale 0) scales it back to full.
             Play.Run("click Canvas/Main/SettingBtn", "wait 0.5");
             Assert.Equal(1f, content.localScale.x);
@@ -221,6 +224,10 @@ public class MenuTests
         Assert.Equal(json.color, levels.GetChild(1).Find("BgImage").GetComponent<Image>().color);
         Assert.Matches(@"^距获得下一条命还有11:[34]\d$", Txt(list, "Life/Text"));
         Assert.Equal(new[] { true, true, true, false, false }, Enumerable.Range(1, 5).Select(i => On(list, "Life/lifes/Images" + i + "/ForeImage")));
+        // A refill that starts this second counts down a full 15 minutes at once.
+        GC.LifeRefreshTime = DateTime.Now.Ticks / 10000000;
+        list.Find("Life").GetComponent<Life>().Refresh();
+        Assert.Equal("距获得下一条命还有15:00", Txt(list, "Life/Text"));
         Text hints = lsp.transform.Find("TopMenu/HintsButton/Text").GetComponent<Text>();
         Assert.Equal("+", hints.text);
         GC.Hints = 2;
