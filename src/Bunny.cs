@@ -695,7 +695,8 @@ public class Bunny : MonoBehaviour
             {
                 if (it.GetComponent<Eating>().HoldType == hole_type && it.GetComponent<SelectButton>().Pos != hole_pos)
                 {
-                    // Held like a running speed-up, so a request during the exit starts no second one.
+                    // Held like a running speed-up, so a request during the exit starts no second
+                    // one.
                     SpeedUpEatingCoroutine = ExitFromTunnel(it);
                     return StartCoroutine(SpeedUpEatingCoroutine);
                 }
