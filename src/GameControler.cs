@@ -42,17 +42,17 @@ public class GameControler : Singleton<GameControler>
     /// int.MinValue marks "not loaded yet"; each getter reads prefs on first access. A stored value
     /// equal to int.MinValue would be reread every time.
     /// </summary>
-    private int coins = -2147483648;
+    private int coins = int.MinValue;
 
-    private int hints = -2147483648;
+    private int hints = int.MinValue;
 
-    private int finishLevel = -2147483648;
+    private int finishLevel = int.MinValue;
 
-    private int finishPackage = -2147483648;
+    private int finishPackage = int.MinValue;
 
-    private long lifeRefreshTime = -9223372036854775808L;
+    private long lifeRefreshTime = long.MinValue;
 
-    private int lifeCount = -2147483648;
+    private int lifeCount = int.MinValue;
 
     public static bool IsInit;
 
@@ -89,9 +89,9 @@ public class GameControler : Singleton<GameControler>
     {
         get
         {
-            if (this.coins == -2147483648)
+            if (this.coins == int.MinValue)
             {
-                this.coins = ZPlayerPrefs.GetInt("coins");
+                this.coins = ZPlayerPrefs.GetInt(KEY_COINS);
             }
             return this.coins;
         }
@@ -100,7 +100,7 @@ public class GameControler : Singleton<GameControler>
             if (value != this.coins)
             {
                 this.coins = value;
-                ZPlayerPrefs.SetInt("coins", value);
+                ZPlayerPrefs.SetInt(KEY_COINS, value);
                 if (this.CoinChange != null)
                 {
                     this.CoinChange();
@@ -115,9 +115,9 @@ public class GameControler : Singleton<GameControler>
     {
         get
         {
-            if (this.hints == -2147483648)
+            if (this.hints == int.MinValue)
             {
-                this.hints = ZPlayerPrefs.GetInt("hints");
+                this.hints = ZPlayerPrefs.GetInt(KEY_HINTS);
             }
             return this.hints;
         }
@@ -127,7 +127,7 @@ public class GameControler : Singleton<GameControler>
             {
                 this.hints = value;
                 // Hints are written with SetFloat but read with GetInt.
-                ZPlayerPrefs.SetFloat("hints", value);
+                ZPlayerPrefs.SetFloat(KEY_HINTS, value);
                 if (this.HintsChanage != null)
                 {
                     this.HintsChanage();
@@ -140,11 +140,11 @@ public class GameControler : Singleton<GameControler>
     {
         get
         {
-            return ZPlayerPrefs.GetInt("removeads");
+            return ZPlayerPrefs.GetInt(KEY_REMOVEADS);
         }
         set
         {
-            ZPlayerPrefs.SetInt("removeads", value);
+            ZPlayerPrefs.SetInt(KEY_REMOVEADS, value);
             // Only the value 1 removes the banner; it does not stop ShowBanner from making a new
             // one.
             if (value == 1)
@@ -158,9 +158,9 @@ public class GameControler : Singleton<GameControler>
     {
         get
         {
-            if (this.finishLevel == -2147483648)
+            if (this.finishLevel == int.MinValue)
             {
-                this.finishLevel = ZPlayerPrefs.GetInt("finish_level");
+                this.finishLevel = ZPlayerPrefs.GetInt(KEY_FINISH_LEVEL);
             }
             return this.finishLevel;
         }
@@ -169,7 +169,7 @@ public class GameControler : Singleton<GameControler>
             if (this.finishLevel != value)
             {
                 this.finishLevel = value;
-                ZPlayerPrefs.SetInt("finish_level", value);
+                ZPlayerPrefs.SetInt(KEY_FINISH_LEVEL, value);
             }
         }
     }
@@ -178,9 +178,9 @@ public class GameControler : Singleton<GameControler>
     {
         get
         {
-            if (this.finishPackage == -2147483648)
+            if (this.finishPackage == int.MinValue)
             {
-                this.finishPackage = ZPlayerPrefs.GetInt("finish_package");
+                this.finishPackage = ZPlayerPrefs.GetInt(KEY_FINISH_PACKAGE);
             }
             return this.finishPackage;
         }
@@ -189,7 +189,7 @@ public class GameControler : Singleton<GameControler>
             if (value != this.finishPackage)
             {
                 this.finishPackage = value;
-                ZPlayerPrefs.SetInt("finish_package", value);
+                ZPlayerPrefs.SetInt(KEY_FINISH_PACKAGE, value);
             }
         }
     }
@@ -217,35 +217,35 @@ public class GameControler : Singleton<GameControler>
 
     public void RefreshSound()
     {
-        SoundManager.SetVolumeMusic(ZPlayerPrefs.GetInt("music"));
-        SoundManager.SetVolumeSFX((float)ZPlayerPrefs.GetInt("sound"));
+        SoundManager.SetVolumeMusic(ZPlayerPrefs.GetInt(KEY_MUSIC));
+        SoundManager.SetVolumeSFX(ZPlayerPrefs.GetInt(KEY_SOUND));
     }
 
     public static int GetLevelStar(int package, int level, int defaultValue = -1)
     {
         // Key is package*100+level, which assumes fewer than 100 levels per package; level 100 of
         // package 0 would collide with level 0 of package 1.
-        int num = package * 100 + level;
-        if (GameControler.starMap.ContainsKey(num))
+        int key = package * 100 + level;
+        if (GameControler.starMap.ContainsKey(key))
         {
-            return GameControler.starMap[num];
+            return GameControler.starMap[key];
         }
         // Stars use plain PlayerPrefs, not ZPlayerPrefs, so they sit apart from the other saved
         // values. Misses are cached too, including the default.
-        int @int = PlayerPrefs.GetInt(GameControler.KEY_LV_STAR + num.ToString(), defaultValue);
-        GameControler.starMap.Add(num, @int);
-        return @int;
+        int star = PlayerPrefs.GetInt(GameControler.KEY_LV_STAR + key.ToString(), defaultValue);
+        GameControler.starMap.Add(key, star);
+        return star;
     }
 
-    public static void SetLevelStar(int package, int level, int defaultValue = -1)
+    public static void SetLevelStar(int package, int level, int star = -1)
     {
-        int num = package * 100 + level;
+        int key = package * 100 + level;
         // Skips the write only when the cache already holds the same value; an uncached level is
         // always written.
-        if (!(GameControler.starMap.ContainsKey(num) && defaultValue == GameControler.starMap[num]))
+        if (!(GameControler.starMap.ContainsKey(key) && star == GameControler.starMap[key]))
         {
-            GameControler.starMap[num] = defaultValue;
-            PlayerPrefs.SetInt(GameControler.KEY_LV_STAR + num.ToString(), defaultValue);
+            GameControler.starMap[key] = star;
+            PlayerPrefs.SetInt(GameControler.KEY_LV_STAR + key.ToString(), star);
         }
     }
 
@@ -254,16 +254,16 @@ public class GameControler : Singleton<GameControler>
         ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT");
         // The "init" flag is 0 only on first run, which seeds the starting values: 200 coins, 3
         // hints, 5 lives, and level 1 of package 0 unlocked with 0 stars.
-        if (ZPlayerPrefs.GetInt("init", 0, true) == 0)
+        if (ZPlayerPrefs.GetInt(KEY_INIT, 0, true) == 0)
         {
-            ZPlayerPrefs.SetInt("init", 1);
-            ZPlayerPrefs.SetInt("music", 1);
-            ZPlayerPrefs.SetInt("sound", 1);
+            ZPlayerPrefs.SetInt(KEY_INIT, 1);
+            ZPlayerPrefs.SetInt(KEY_MUSIC, 1);
+            ZPlayerPrefs.SetInt(KEY_SOUND, 1);
             // Going through the properties updates the in-memory caches and raises CoinChange
             // along with the write.
             Coins = 200;
-            ZPlayerPrefs.SetInt("hints", 3);
-            ZPlayerPrefs.SetInt("removeads", 0);
+            ZPlayerPrefs.SetInt(KEY_HINTS, 3);
+            ZPlayerPrefs.SetInt(KEY_REMOVEADS, 0);
             FinishLevel = 1;
             FinishPackage = 0;
             SetLevelStar(0, 1, 0);
@@ -279,39 +279,39 @@ public class GameControler : Singleton<GameControler>
     {
         // DateTime ticks are 100 ns, so dividing by 10,000,000 gives whole seconds. Local time is
         // used, so a clock change shifts the refill.
-        long num = DateTime.Now.Ticks / 10000000L;
-        long num2 = LifeRefreshTime;
+        long now = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
+        long refreshTime = LifeRefreshTime;
         if (lifeCount == int.MinValue)
         {
-            lifeCount = ZPlayerPrefs.GetInt("key_life");
+            lifeCount = ZPlayerPrefs.GetInt(KEY_LIFE);
         }
-        int num3 = lifeCount;
+        int count = lifeCount;
         // Each full 900 seconds since the refresh stamp restores one life, up to a cap of 5. For
         // example, 2000 s elapsed from 2 lives gives 4 lives, and the stamp advances by 1800 s so
         // the leftover 200 s keeps counting.
-        while (num - num2 >= 900 && num3 < 5)
+        while (now - refreshTime >= 900 && count < 5)
         {
-            num3++;
-            num2 += 900L;
-            if (num3 >= 5)
+            count++;
+            refreshTime += 900L;
+            if (count >= 5)
             {
                 break;
             }
         }
-        if (num3 != lifeCount)
+        if (count != lifeCount)
         {
-            lifeCount = num3;
-            ZPlayerPrefs.SetInt("key_life", num3);
+            lifeCount = count;
+            ZPlayerPrefs.SetInt(KEY_LIFE, count);
         }
         // At full lives the stamp is cleared to 0, which the LifeCount setter reads as "no refill
         // running".
-        if (num3 == 5)
+        if (count == 5)
         {
             LifeRefreshTime = 0L;
         }
         else
         {
-            LifeRefreshTime = num2;
+            LifeRefreshTime = refreshTime;
         }
     }
 
@@ -321,7 +321,7 @@ public class GameControler : Singleton<GameControler>
         {
             if (lifeRefreshTime == long.MinValue)
             {
-                long.TryParse(ZPlayerPrefs.GetString("key_refresh_time"), out lifeRefreshTime);
+                long.TryParse(ZPlayerPrefs.GetString(KEY_LIFE_REFRESH_TIME), out lifeRefreshTime);
             }
             return lifeRefreshTime;
         }
@@ -330,7 +330,7 @@ public class GameControler : Singleton<GameControler>
             if (value != lifeRefreshTime)
             {
                 lifeRefreshTime = value;
-                ZPlayerPrefs.SetString("key_refresh_time", value.ToString());
+                ZPlayerPrefs.SetString(KEY_LIFE_REFRESH_TIME, value.ToString());
             }
         }
     }
@@ -351,7 +351,7 @@ public class GameControler : Singleton<GameControler>
             {
                 if (LifeRefreshTime == 0L)
                 {
-                    LifeRefreshTime = DateTime.Now.Ticks / 10000000L;
+                    LifeRefreshTime = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
                 }
             }
             else
@@ -361,7 +361,7 @@ public class GameControler : Singleton<GameControler>
             if (lifeCount != value)
             {
                 lifeCount = value;
-                ZPlayerPrefs.SetInt("key_life", value);
+                ZPlayerPrefs.SetInt(KEY_LIFE, value);
             }
         }
     }
@@ -374,7 +374,7 @@ public class GameControler : Singleton<GameControler>
             // check it.
             if (!GameControler.stop_)
             {
-                return (GameControler)Singleton<GameControler>.mInstance;
+                return Singleton<GameControler>.mInstance;
             }
             return null;
         }
@@ -384,21 +384,21 @@ public class GameControler : Singleton<GameControler>
         }
     }
 
-    public int GetStartCnt(int package)
+    public int GetStarCnt(int package)
     {
-        int num = 0;
-        int num2 = 0;
+        int total = 0;
+        int star = 0;
         // Levels are numbered from 1, and a negative result means no stars yet, which is left out
         // of the total.
         for (int i = 0; i < levelCnt[package]; i++)
         {
-            num2 = GetLevelStar(package, i + 1);
-            if (num2 > 0)
+            star = GetLevelStar(package, i + 1);
+            if (star > 0)
             {
-                num += num2;
+                total += star;
             }
         }
-        return num;
+        return total;
     }
 
     private void Start()
@@ -582,17 +582,17 @@ public class GameControler : Singleton<GameControler>
         TextAsset textAsset = Resources.Load<TextAsset>("Packs/tilesets/map_game_elements");
         // Expects a root "tileset" of "tile" elements, each with an integer "id" and a
         // "properties" child. A duplicate id or property name throws on Add.
-        XElement xML = XDocument.Parse(textAsset.text).Element("tileset");
-        foreach (XElement item in xML.Elements("tile"))
+        XElement tileset = XDocument.Parse(textAsset.text).Element("tileset");
+        foreach (XElement item in tileset.Elements("tile"))
         {
             TileXmlData tileXmlData = new TileXmlData();
             int key = int.Parse(item.Attribute("id").Value);
-            XElement xML2 = item.Element("properties");
-            foreach (XElement item2 in xML2.Elements())
+            XElement properties = item.Element("properties");
+            foreach (XElement property in properties.Elements())
             {
-                string value = item2.Attribute("name").Value;
-                string value2 = item2.Attribute("value").Value;
-                tileXmlData.Property.Add(value, value2);
+                string name = property.Attribute("name").Value;
+                string value = property.Attribute("value").Value;
+                tileXmlData.Property.Add(name, value);
             }
             TileXmlDic.Add(key, tileXmlData);
         }

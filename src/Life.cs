@@ -35,7 +35,7 @@ public class Life : MonoBehaviour
         while (count < 5)
         {
             long refreshTime = GameControler.Instance.LifeRefreshTime;
-            long now_second = System.DateTime.Now.Ticks / 10000000;
+            long now_second = System.DateTime.Now.Ticks / System.TimeSpan.TicksPerSecond;
             // Seconds left until the next life in a 900-second cycle, e.g. 200 s since refresh
             // gives 700; 0 s or exactly 900 s elapsed gives a full 900.
             int second = (int)(900 - (now_second - refreshTime) % 900);

@@ -45,7 +45,7 @@ public class Package : MonoBehaviour
 
     private void RefreshStar()
     {
-        int count = GameControler.Instance.GetStartCnt(PackageIndex - 1);
+        int count = GameControler.Instance.GetStarCnt(PackageIndex - 1);
         // Each level can give at most 3 stars; a full score swaps the counter for the gold ribbon.
         int total = GameControler.Instance.levelCnt[PackageIndex - 1] * 3;
         if (count != total)
@@ -70,7 +70,7 @@ public class Package : MonoBehaviour
                 // Prefab names use a 0-based suffix, e.g. package 1 loads LevelSelectPanel0; the
                 // panel goes under the object named Canvas.
                 GameObject panel = Instantiate(Resources.Load<GameObject>("Prefebs/LevelSelectPanel" + (PackageIndex - 1)),
-                              GameObject.Find("Canvas").transform) as GameObject;
+                              GameObject.Find("Canvas").transform);
                 // From() makes the panel grow from scale 0 to its normal size.
                 panel.GetComponent<RectTransform>().DOScale(0, 0.3f).From().OnComplete(() =>
                 {

@@ -39,7 +39,7 @@ public class PackagePanel : MonoBehaviour
         // Sums stars over all 9 packages, matching the loop in Loading.
         for (int i = 0; i < 9; i++)
         {
-            starCnt += GameControler.Instance.GetStartCnt(i);
+            starCnt += GameControler.Instance.GetStarCnt(i);
         }
         transform.Find("Star/Text").GetComponent<Text>().text = starCnt.ToString();
         transform.Find("Coins/Text").GetComponent<Text>().text = GameControler.Instance.Coins.ToString();

@@ -12,13 +12,13 @@ public class SettingPanel : MonoBehaviour
         musicBtn.onClick.AddListener(() =>
         {
             // Any value other than 1 counts as off, so a click turns it on.
-            if (ZPlayerPrefs.GetInt("music") == 1)
+            if (ZPlayerPrefs.GetInt(GameControler.KEY_MUSIC) == 1)
             {
-                ZPlayerPrefs.SetInt("music", 0);
+                ZPlayerPrefs.SetInt(GameControler.KEY_MUSIC, 0);
             }
             else
             {
-                ZPlayerPrefs.SetInt("music", 1);
+                ZPlayerPrefs.SetInt(GameControler.KEY_MUSIC, 1);
             }
 
             // Written first so Refresh and RefreshSound both read the new value.
@@ -30,13 +30,13 @@ public class SettingPanel : MonoBehaviour
         Button soundBtn = transform.Find("Content/SoundBtn").GetComponent<Button>();
         soundBtn.onClick.AddListener(() =>
         {
-            if (ZPlayerPrefs.GetInt("sound") == 1)
+            if (ZPlayerPrefs.GetInt(GameControler.KEY_SOUND) == 1)
             {
-                ZPlayerPrefs.SetInt("sound", 0);
+                ZPlayerPrefs.SetInt(GameControler.KEY_SOUND, 0);
             }
             else
             {
-                ZPlayerPrefs.SetInt("sound", 1);
+                ZPlayerPrefs.SetInt(GameControler.KEY_SOUND, 1);
             }
 
             soundBtn.gameObject.SendMessage("Refresh");
