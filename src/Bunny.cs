@@ -512,7 +512,7 @@ public class Bunny : MonoBehaviour
     /// Maps an eating type to its offset inside a direction's three-column block: 0 eat, 1 enter, 2
     /// walk. Unknown types log an error and return -1.
     /// </summary>
-    private int GetBunnyAnimNameRange(ref EATING_TYPE eat_type)
+    private int GetBunnyAnimNameOffset(ref EATING_TYPE eat_type)
     {
 
         int idx = -1;
@@ -754,7 +754,7 @@ public class Bunny : MonoBehaviour
             SelectBtnPos curPos = curObj.GetComponent<SelectButton>().Pos;
             var eat_type = curObj.GetComponent<Eating>().Type;
 
-            int idx = GetBunnyAnimNameRange(ref eat_type);
+            int idx = GetBunnyAnimNameOffset(ref eat_type);
 
 
 
@@ -775,10 +775,10 @@ public class Bunny : MonoBehaviour
             selPath.StartMove = true;
             path.transform.DOLocalMove(curObj.transform.localPosition, time).SetEase(Ease.Linear);
 
-            int Idx = gamePanel.GetTopSiblingIndex(curPos);
-            if (-1 != Idx)
+            int siblingIdx = gamePanel.GetTopSiblingIndex(curPos);
+            if (-1 != siblingIdx)
             {
-                transform.SetSiblingIndex(Idx);
+                transform.SetSiblingIndex(siblingIdx);
             }
 
             // Every tile except the last is jumped to instantly; only the final tile, the hole, is
@@ -852,7 +852,7 @@ public class Bunny : MonoBehaviour
             SelectBtnPos curPos = curObj.GetComponent<SelectButton>().Pos;
 
             EATING_TYPE eat_type = curObj.GetComponent<Eating>().Type;
-            int idx = GetBunnyAnimNameRange(ref eat_type);
+            int idx = GetBunnyAnimNameOffset(ref eat_type);
 
 
 
@@ -879,11 +879,11 @@ public class Bunny : MonoBehaviour
             selPath.StartMove = true;
             path.transform.DOLocalMove(curObj.transform.localPosition, time).SetEase(Ease.Linear);
 
-            int Idx = gamePanel.GetTopSiblingIndex(curPos);
-            if (-1 != Idx)
+            int siblingIdx = gamePanel.GetTopSiblingIndex(curPos);
+            if (-1 != siblingIdx)
             {
 
-                transform.SetSiblingIndex(Idx);
+                transform.SetSiblingIndex(siblingIdx);
             }
 
 

@@ -45,7 +45,7 @@ public static class ByteExtensions
     /// Skips the two-byte zlib header, which DeflateStream cannot read, then inflates the raw
     /// deflate data; the trailing checksum is not checked.
     /// </summary>
-    public static byte[] ZlibDeflate(this byte[] bytesCompressed)
+    public static byte[] ZlibInflate(this byte[] bytesCompressed)
     {
         MemoryStream memoryStream = new MemoryStream(bytesCompressed);
 

@@ -169,7 +169,7 @@ public class GamePanel : MonoBehaviour
             var data = node.Element("data");
             var encoding = data.GetAttributeAs<string>("encoding", "");
             var compression = data.GetAttributeAs<string>("compression", "");
-            layer.data = data.Value.Base64ToBytes().ZlibDeflate().ToUInts().ToList();
+            layer.data = data.Value.Base64ToBytes().ZlibInflate().ToUInts().ToList();
             string log = "";
             int log_i = 0;
             // Logs one board row per line, breaking every layer.width values. A width of 0 would
@@ -344,7 +344,7 @@ public class GamePanel : MonoBehaviour
     private void CreateGridObj(GameObject prefeb, int col, int row, float scale, GRIDLAYER_INDEX layerIndex)
     {
         // Cells are placed from the top-left centre. Columns go right and rows go down the screen.
-        GameObject obj = GameObject.Instantiate(prefeb, Grid_trans) as GameObject;
+        GameObject obj = GameObject.Instantiate(prefeb, Grid_trans);
         obj.transform.localPosition = new Vector3(start_x + col * cell_width, start_y - row * cell_height, 0.0f);
         obj.transform.localScale = new Vector3(scale, scale, 1.0f);
 
@@ -618,8 +618,8 @@ public class GamePanel : MonoBehaviour
 
         // Base tile art is 110x100, and the smaller ratio keeps tiles inside cells. Example: 5
         // columns and 7 rows give 110x100 cells, so scale is 1.
-        float scale_w = cell_width / (float)110;
-        float scale_h = cell_height / (float)100;
+        float scale_w = cell_width / 110;
+        float scale_h = cell_height / 100;
         float scale = scale_w > scale_h ? scale_h : scale_w;
 
         if (map_xml_data_.width == 5)
@@ -698,10 +698,10 @@ public class GamePanel : MonoBehaviour
         {
             for (int x = 0; x < map_xml_data_.width; x++)
             {
-                GameObject food_obj = ObjGrid[y, x, (int)GRIDLAYER_INDEX.BUNNY];
-                if (food_obj != null)
+                GameObject bunny_obj = ObjGrid[y, x, (int)GRIDLAYER_INDEX.BUNNY];
+                if (bunny_obj != null)
                 {
-                    BUNNY_TYPE type = food_obj.GetComponent<Bunny>().Type;
+                    BUNNY_TYPE type = bunny_obj.GetComponent<Bunny>().Type;
                     SoundManager.PlaySFX(Bunny.BunnyExitSound[(int)type, UnityEngine.Random.Range(0, 3)], false, 0);
                 }
             }
@@ -792,7 +792,7 @@ public class GamePanel : MonoBehaviour
         {
             return;
         }
-        GameObject newPath = GameObject.Instantiate(Path, PathTrans) as GameObject;
+        GameObject newPath = GameObject.Instantiate(Path, PathTrans);
         newPath.transform.localPosition = selObj.transform.localPosition;
         newPath.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
         SelectButton button = selObj.GetComponent<SelectButton>();
@@ -922,15 +922,15 @@ public class GamePanel : MonoBehaviour
 
             if (ObjGrid[newPos.Row, newPos.Col, (int)GRIDLAYER_INDEX.GRIDOBJ] != null)
             {
-                GameObject selEatArray = ObjGrid[newPos.Row, newPos.Col, (int)GRIDLAYER_INDEX.GRIDOBJ];
+                GameObject selEatObj = ObjGrid[newPos.Row, newPos.Col, (int)GRIDLAYER_INDEX.GRIDOBJ];
 
-                Eating selEat = selEatArray.GetComponent<Eating>();
+                Eating selEat = selEatObj.GetComponent<Eating>();
                 if (selEat && EATING_TYPE.EATING_TYPE_HOLE == selEat.Type
                          && HOLE_TYPE.HOLE_TYPE_INVALID != selEat.HoldType)
                 {
                     foreach (GameObject item in HoleList)
                     {
-                        if (item == selEatArray)
+                        if (item == selEatObj)
                         {
                             continue;
                         }
@@ -1081,17 +1081,17 @@ public class GamePanel : MonoBehaviour
                 {
                     continue;
                 }
-                foreach (GameObject holeObj2 in HoleList)
+                foreach (GameObject otherHoleObj in HoleList)
                 {
-                    if (holeObj2 == holeObj)
+                    if (otherHoleObj == holeObj)
                     {
                         continue;
                     }
-                    if (holeObj2.GetComponent<Eating>().HoldType == holeType)
+                    if (otherHoleObj.GetComponent<Eating>().HoldType == holeType)
                     {
-                        SelectBtnPos pos2 = holeObj2.GetComponent<SelectButton>().Pos;
-                        TunnelPos.Add(pos, pos2);
-                        TunnelPos.Add(pos2, pos);
+                        SelectBtnPos otherPos = otherHoleObj.GetComponent<SelectButton>().Pos;
+                        TunnelPos.Add(pos, otherPos);
+                        TunnelPos.Add(otherPos, pos);
                     }
                 }
             }
@@ -1334,23 +1334,23 @@ public class GamePanel : MonoBehaviour
         {
             Debug.LogError("No Result");
         }
-        HashSet<BUNNY_TYPE> isFirstDic = new HashSet<BUNNY_TYPE>();
+        HashSet<BUNNY_TYPE> startedTypes = new HashSet<BUNNY_TYPE>();
         foreach (PathSegment item in rightPathList)
         {
             BUNNY_TYPE type = (BUNNY_TYPE)(item.Type);
             for (int i = item.PathList.Count - 1; i >= 0; --i)
             {
                 SelectBtnPos pos = item.PathList[i];
-                if (!isFirstDic.Contains(type))
+                if (!startedTypes.Contains(type))
                 {
                     AddFirstSelObj(GetObjFromPos(pos), type, ref HintsPathObjList, ref HintsSelObjList);
-                    isFirstDic.Add(type);
+                    startedTypes.Add(type);
                     continue;
                 }
                 OnSelectEating(GetObjFromPos(pos), ref HintsSelObjList, ref HintsPathObjList, type);
                 if (SelPathFoodArray[pos.Row, pos.Col] == GRID_TYPE.TUNNEL)
                 {
-                    isFirstDic.Remove(type);
+                    startedTypes.Remove(type);
                 }
             }
         }
@@ -1391,7 +1391,7 @@ public class GamePanel : MonoBehaviour
     {
 
         bool haveFood = false;
-        HashSet<BUNNY_TYPE> isFirstDic = new HashSet<BUNNY_TYPE>();
+        HashSet<BUNNY_TYPE> startedTypes = new HashSet<BUNNY_TYPE>();
         for (int rp = rightPathList.Count - 1; rp >= 0; rp--)
         {
             PathSegment item = rightPathList[rp];
@@ -1409,10 +1409,10 @@ public class GamePanel : MonoBehaviour
             for (int i = 0; !haveFood && i < item.PathList.Count; ++i)
             {
                 SelectBtnPos pos = item.PathList[i];
-                if (!isFirstDic.Contains(CurBunnyType))
+                if (!startedTypes.Contains(CurBunnyType))
                 {
                     AddFirstSelObj(GetObjFromPos(pos), CurBunnyType, ref CurPathObjList, ref CurSelObjList);
-                    isFirstDic.Add(CurBunnyType);
+                    startedTypes.Add(CurBunnyType);
                     continue;
                 }
                 // Holes are never auto-selected. Tunnels are selected only before food is reached.
@@ -1445,7 +1445,7 @@ public class GamePanel : MonoBehaviour
                             if (!haveFood)
                             {
                                 yield return BunnyStartMove();
-                                isFirstDic.Remove(CurBunnyType);
+                                startedTypes.Remove(CurBunnyType);
                                 // After a tunnel move ends a segment, the next segment of the same
                                 // bunny may begin with that tunnel. It is dropped there so the
                                 // bunny does not re-enter.
@@ -1788,7 +1788,7 @@ public class GamePanel : MonoBehaviour
                     pathList.Add(dirPos);
 
                     // 隧道点
-                    GRID_TYPE tmp = food_array[dirPos.Row, dirPos.Col];
+                    GRID_TYPE oldType = food_array[dirPos.Row, dirPos.Col];
                     // Tunnels are never consumed, because a path may pass through the same tunnel
                     // more than once.
                     if (food_array[dirPos.Row, dirPos.Col] != GRID_TYPE.TUNNEL)
@@ -1824,7 +1824,7 @@ public class GamePanel : MonoBehaviour
                         }
                         if (food_array[dirPos.Row, dirPos.Col] == GRID_TYPE.INVALID)
                         {
-                            food_array[dirPos.Row, dirPos.Col] = tmp;
+                            food_array[dirPos.Row, dirPos.Col] = oldType;
                         }
                     }
                 }
@@ -2083,7 +2083,7 @@ public class GamePanel : MonoBehaviour
     /// would bounce straight back (A→B→A). It also rejects re-entering a tunnel when the loop since
     /// then contains only one tunnel cell, because that would retrace the same teleport.
     /// </summary>
-    private bool AStartCheckIsDeadCycle(GRID_TYPE[,] food_array, ref List<AStarNode> closeList, SelectBtnPos to)
+    private bool AStarCheckIsDeadCycle(GRID_TYPE[,] food_array, ref List<AStarNode> closeList, SelectBtnPos to)
     {
         if (closeList.Count <= 0)
         {
@@ -2094,8 +2094,7 @@ public class GamePanel : MonoBehaviour
         while (node != null)
         {
             changeList.Add(node);
-            SelectBtnPos pos = node.pos;
-            if (SelectBtnPosComparer.Comp.Equals(pos, to))
+            if (SelectBtnPosComparer.Comp.Equals(node.pos, to))
                 break;
             node = node.parent;
         }
@@ -2158,13 +2157,13 @@ public class GamePanel : MonoBehaviour
     {
         if (food_array[tailNode.Row, tailNode.Col] == GRID_TYPE.TUNNEL)
         {
-            int tunnelCntInThisList = 0;
-            SelectBtnPos tailTunnel = GetFirstTunnelFromTail(ref pathList, ref tunnelCntInThisList);
+            int nonTunelCnt = 0;
+            SelectBtnPos tailTunnel = GetFirstTunnelFromTail(ref pathList, ref nonTunelCnt);
             if (null != tailTunnel)
             {
                 if (SelectBtnPosComparer.Comp.Equals(tailNode, tailTunnel))
                 {
-                    if (tunnelCntInThisList > 0)
+                    if (nonTunelCnt > 0)
                     {
                         return true;
                     }
@@ -2176,12 +2175,12 @@ public class GamePanel : MonoBehaviour
             for (int i = pathListList.Count - 1; i >= 0; i--)
             {
                 List<SelectBtnPos> lastList = pathListList[i];
-                tailTunnel = GetFirstTunnelFromTail(ref lastList, ref tunnelCntInThisList);
+                tailTunnel = GetFirstTunnelFromTail(ref lastList, ref nonTunelCnt);
                 if (null != tailTunnel)
                 {
                     if (SelectBtnPosComparer.Comp.Equals(tailNode, tailTunnel))
                     {
-                        if (tunnelCntInThisList > 0)
+                        if (nonTunelCnt > 0)
                         {
                             return true;
                         }
@@ -2191,12 +2190,12 @@ public class GamePanel : MonoBehaviour
                 }
             }
 
-            tailTunnel = GetFirstTunnelFromTail(ref foodPathList, ref tunnelCntInThisList);
+            tailTunnel = GetFirstTunnelFromTail(ref foodPathList, ref nonTunelCnt);
             if (null != tailTunnel)
             {
                 if (SelectBtnPosComparer.Comp.Equals(tailNode, tailTunnel))
                 {
-                    if (tunnelCntInThisList > 0)
+                    if (nonTunelCnt > 0)
                     {
                         return true;
                     }
@@ -2248,7 +2247,7 @@ public class GamePanel : MonoBehaviour
                     }
                     if (food_array[to.Row, to.Col] == GRID_TYPE.EMPTY || food_array[to.Row, to.Col] == GRID_TYPE.TUNNEL)
                     {
-                        if (AStartCheckIsDeadCycle(food_array, ref closeList, to))
+                        if (AStarCheckIsDeadCycle(food_array, ref closeList, to))
                         {
                             return false;
                         }
@@ -2266,7 +2265,7 @@ public class GamePanel : MonoBehaviour
 
                 if (CheckAllPass(from, to))
                 {
-                    if (AStartCheckIsDeadCycle(food_array, ref closeList, to))
+                    if (AStarCheckIsDeadCycle(food_array, ref closeList, to))
                     {
                         return false;
                     }
@@ -2285,15 +2284,14 @@ public class GamePanel : MonoBehaviour
         return Mathf.Sqrt(Mathf.Pow(start.Col - to.Col, 2) + Mathf.Pow(start.Row - to.Row, 2));
     }
 
-    private bool AStarCheckAndAddOpenList(GRID_TYPE[,] food_array, SelectBtnPos new_Pos, ref List<AStarNode> openList, ref List<AStarNode> closeList, AStarNode curNode, SelectBtnPos endPos, bool eated, ref List<SelectBtnPos> foodPathList)
+    private bool AStarCheckAndAddOpenList(GRID_TYPE[,] food_array, SelectBtnPos newPos, ref List<AStarNode> openList, ref List<AStarNode> closeList, AStarNode curNode, SelectBtnPos endPos, bool eated, ref List<SelectBtnPos> foodPathList)
     {
-        SelectBtnPos newPos = new_Pos;
-        AStarNode isInClose = closeList.Find(node => SelectBtnPosComparer.Comp.Equals(node.pos, newPos));
+        AStarNode inClose = closeList.Find(node => SelectBtnPosComparer.Comp.Equals(node.pos, newPos));
 
         // A closed non-tunnel cell is never reopened. A closed tunnel cell may be revisited,
         // because the same tunnel is crossed in both directions. The exception is a re-entry from
         // the node that already closed it.
-        if (null != isInClose)
+        if (null != inClose)
         {
             if (food_array[newPos.Row, newPos.Col] != GRID_TYPE.TUNNEL)
             {
@@ -2301,7 +2299,7 @@ public class GamePanel : MonoBehaviour
             }
             // tunnel0 tunnel1
             // tunnel0没有被加入到closelist而tunnel1被加入够造成
-            if (null != isInClose.parent && SelectBtnPosComparer.Comp.Equals(isInClose.parent.pos, curNode.pos))
+            if (null != inClose.parent && SelectBtnPosComparer.Comp.Equals(inClose.parent.pos, curNode.pos))
             {
                 return false;
             }
@@ -2329,7 +2327,7 @@ public class GamePanel : MonoBehaviour
                 // Every step costs 1, so G equals the number of moves from the start. H is the
                 // straight-line distance. Example: a node 3 moves from the start and at (0,0) with
                 // the end at (3,4) gets F = 3 + 5 = 8.
-                float newG = curNode.G + 1; // 参看AStartPathSub 每次搜索都是新的节点 + 1
+                float newG = curNode.G + 1; // 参看AStarPathSub 每次搜索都是新的节点 + 1
                 if (newG < inOpen.G)
                 {
                     inOpen.G = newG;
@@ -2341,7 +2339,7 @@ public class GamePanel : MonoBehaviour
             {
                 AStarNode newNode = new AStarNode();
                 newNode.pos = newPos;
-                newNode.G = curNode.G + 1; // 参看AStartPathSub 每次搜索都是新的节点 + 1
+                newNode.G = curNode.G + 1; // 参看AStarPathSub 每次搜索都是新的节点 + 1
                 newNode.H = SelectBtnPosDis(endPos, newPos);
                 newNode.F = newNode.G + newNode.H;
                 newNode.parent = curNode;
@@ -2445,7 +2443,7 @@ public class GamePanel : MonoBehaviour
             case GRID_TYPE.LETTUCE:
             case GRID_TYPE.SQUASH:
             case GRID_TYPE.FLOWER:
-                return (BUNNY_TYPE)(BUNNY_TYPE.BUNNY_TYPE_CARROT + (int)type - (int)EATING_TYPE.EATING_TYPE_CARROT);
+                return BUNNY_TYPE.BUNNY_TYPE_CARROT + (int)type - (int)EATING_TYPE.EATING_TYPE_CARROT;
             default:
                 return BUNNY_TYPE.BUNNY_TYPE_INVALID;
         }
@@ -2571,13 +2569,11 @@ public class GamePanel : MonoBehaviour
         {
             if (startPos.Col < endPos.Col)
             {
-                SelectBtnPos newPos1 = new SelectBtnPos(startPos.Row, endPos.Col);
-                ret.Add(newPos1);
+                ret.Add(new SelectBtnPos(startPos.Row, endPos.Col));
             }
             else
             {
-                SelectBtnPos newPos1 = new SelectBtnPos(endPos.Row, startPos.Col);
-                ret.Add(newPos1);
+                ret.Add(new SelectBtnPos(endPos.Row, startPos.Col));
             }
             ret.Add(endPos);
         }
@@ -2845,7 +2841,7 @@ public class GamePanel : MonoBehaviour
     private void OnPathChangeDir(GameObject selObj, ref List<GameObject> selObjList, ref List<GameObject> pathObjList, BUNNY_TYPE bunnyType)
     {
         GameObject preObj = selObjList[selObjList.Count - 2];
-        GameObject newPath = GameObject.Instantiate(Path, PathTrans) as GameObject;
+        GameObject newPath = GameObject.Instantiate(Path, PathTrans);
         newPath.transform.localPosition = preObj.transform.localPosition;
         newPath.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
         SelectButton button = preObj.GetComponent<SelectButton>();
@@ -3205,9 +3201,9 @@ public class GamePanel : MonoBehaviour
             GameControler.SetLevelStar(package_, level_no_, star);
         }
 
-        if ((int)GameControler.Instance.FinishPackage == package_)
+        if (GameControler.Instance.FinishPackage == package_)
         {
-            int curPackageCurLevel = (int)GameControler.Instance.FinishLevel;
+            int curPackageCurLevel = GameControler.Instance.FinishLevel;
             if (curPackageCurLevel == level_no_)
             {
                 curPackageCurLevel++;
@@ -3486,12 +3482,11 @@ public class GamePanel : MonoBehaviour
         return false;
     }
 
-    private bool NewAStarCheckAndAddOpenList(GRID_TYPE[,] food_array, SelectBtnPos new_Pos, ref List<AStarNode> openList, ref List<AStarNode> closeList, AStarNode curNode, SelectBtnPos endPos, bool eated, ref List<SelectBtnPos> foodPathList, GRID_TYPE eatType, ref List<SelectBtnPos> pathList, ref List<List<SelectBtnPos>> pathListList)
+    private bool NewAStarCheckAndAddOpenList(GRID_TYPE[,] food_array, SelectBtnPos newPos, ref List<AStarNode> openList, ref List<AStarNode> closeList, AStarNode curNode, SelectBtnPos endPos, bool eated, ref List<SelectBtnPos> foodPathList, GRID_TYPE eatType, ref List<SelectBtnPos> pathList, ref List<List<SelectBtnPos>> pathListList)
     {
-        SelectBtnPos newPos = new_Pos;
-        AStarNode isInClose = closeList.Find(node => SelectBtnPosComparer.Comp.Equals(node.pos, newPos));
+        AStarNode inClose = closeList.Find(node => SelectBtnPosComparer.Comp.Equals(node.pos, newPos));
 
-        if (null != isInClose)
+        if (null != inClose)
         {
             return false;
         }
@@ -3513,7 +3508,7 @@ public class GamePanel : MonoBehaviour
             AStarNode inOpen = openList.Find(node => SelectBtnPosComparer.Comp.Equals(node.pos, newPos));
             if (null != inOpen)
             {
-                float newG = curNode.G + 1; // 参看AStartPathSub 每次搜索都是新的节点 + 1
+                float newG = curNode.G + 1; // 参看AStarPathSub 每次搜索都是新的节点 + 1
                 if (newG < inOpen.G)
                 {
                     inOpen.G = newG;
@@ -3525,7 +3520,7 @@ public class GamePanel : MonoBehaviour
             {
                 AStarNode newNode = new AStarNode();
                 newNode.pos = newPos;
-                newNode.G = curNode.G + 1; // 参看AStartPathSub 每次搜索都是新的节点 + 1
+                newNode.G = curNode.G + 1; // 参看AStarPathSub 每次搜索都是新的节点 + 1
                 newNode.H = SelectBtnPosDis(endPos, newPos);
                 newNode.F = newNode.G + newNode.H;
                 newNode.parent = curNode;

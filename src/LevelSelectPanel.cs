@@ -96,7 +96,7 @@ public class LevelSelectPanel : MonoBehaviour
         }
     }
 
-    void SetHitButtonEnable(bool enable)
+    void SetHintButtonEnable(bool enable)
     {
         TopMenu.transform.Find("HintsButton").gameObject.SetActive(enable);
     }
@@ -675,10 +675,10 @@ public class LevelSelectPanel : MonoBehaviour
         // Hints are hidden for the first 14 levels of the first pack.
         if (package == 0 && level_no < 15)
         {
-               SetHitButtonEnable(false);
+               SetHintButtonEnable(false);
         }else
         {
-               SetHitButtonEnable(true);
+               SetHintButtonEnable(true);
         }
         DestroyGamePanel();
 
