@@ -112,7 +112,7 @@ public class FinishPanel : MonoBehaviour {
         anim_left.Play("star_yellow_left",0,0);
         // Each star waits only a third of its clip before the next starts, so the animations
         // overlap.
-        float times = GetAnimLeng(anim_left, "star_yellow_left")/3;
+        float times = GetAnimLength(anim_left, "star_yellow_left")/3;
         yield return new WaitForSeconds(times);
         var anim_center = transform.Find("star_yellow_center").gameObject.GetComponent<Animator>();
         // The left star is always yellow; the center and right stars turn yellow only at 2 or 3
@@ -120,33 +120,33 @@ public class FinishPanel : MonoBehaviour {
         if (star >= 2)
         {
             anim_center.Play("star_yellow_center", 0,0);
-            times = GetAnimLeng(anim_center, "star_yellow_center") / 3;
+            times = GetAnimLength(anim_center, "star_yellow_center") / 3;
             yield return new WaitForSeconds(times);
         }
         else
         {
             anim_center.Play("star_clear_center", 0,0);
-            times = GetAnimLeng(anim_center, "star_clear_center") / 3;
+            times = GetAnimLength(anim_center, "star_clear_center") / 3;
             yield return new WaitForSeconds(times);
         }
         var anim_right = transform.Find("star_yellow_right").gameObject.GetComponent<Animator>();
         if (star >= 3)
         {
             anim_right.Play("star_yellow_right",0,0);
-            times = GetAnimLeng(anim_right, "star_yellow_right") / 3;
+            times = GetAnimLength(anim_right, "star_yellow_right") / 3;
             yield return new WaitForSeconds(times);
         }
         else
         {
             anim_right.Play("star_clear_right", 0,0);
-            times = GetAnimLeng(anim_right, "star_clear_right") / 3;
+            times = GetAnimLength(anim_right, "star_clear_right") / 3;
             yield return new WaitForSeconds(times);
         }
     }
     /// <summary>
     /// Returns 0 when no clip has the name, which makes that star's wait zero.
     /// </summary>
-    float GetAnimLeng(Animator anim,string name)
+    float GetAnimLength(Animator anim,string name)
     {
         foreach(var clip in anim.runtimeAnimatorController.animationClips)
         {

@@ -20,19 +20,19 @@ public class GiftPanel : MonoBehaviour {
                 giftBtn.enabled = false;                           //设置按钮为不可激活
 
                 Animator animator = giftBtn.GetComponent<Animator>();
-                float step = 0;
+                float animTime = 0;
                 // Uses the clip length so the coroutine waits exactly as long as the animation; if
-                // no clip matches, step stays 0 and the coin shows at once.
+                // no clip matches, animTime stays 0 and the coin shows at once.
                 foreach (AnimationClip item in animator.runtimeAnimatorController.animationClips)
                 {
                     if (item.name == "gift_interactive")
                     {
-                        step = item.length;
+                        animTime = item.length;
                         break;
                     }
                 }
                 animator.Play("gift_interactive", 0, 0);
-                StartCoroutine(OnClickGift(step, giftBtn));       //开启协同程序
+                StartCoroutine(OnClickGift(animTime, giftBtn));       //开启协同程序
             }
         });
 

@@ -5,7 +5,7 @@ using DG.Tweening;
 public class HomeControler : MonoBehaviour
 {
     private Transform setting_panel_;                     //转换声明私有变量
-    private Transform how_to_scroll_;
+    private Transform setting_content_;
     private GameObject shopPanelObj = null;
 
     // Use this for initialization
@@ -14,7 +14,7 @@ public class HomeControler : MonoBehaviour
 
         // The settings panel starts hidden; its Content child is the part that scales in and out.
         setting_panel_ = transform.Find("SettingPanel");       //将对象相关的设置赋值给setting_panel_变量
-        how_to_scroll_ = setting_panel_.Find("Content");
+        setting_content_ = setting_panel_.Find("Content");
         setting_panel_.gameObject.SetActive(false);            //设置对象为非激活
 
         // 挂接 开始按钮
@@ -80,8 +80,8 @@ public class HomeControler : MonoBehaviour
         setting_panel_.gameObject.SetActive(true);            //显示设置面板
         // Reset to full scale first, since closing leaves it at 0 and From() would then tween from
         // 0 to 0.
-        how_to_scroll_.localScale = Vector3.one;
-        how_to_scroll_.DOScale(0, 0.3f).From();
+        setting_content_.localScale = Vector3.one;
+        setting_content_.DOScale(0, 0.3f).From();
 
         StopBackAnimation();
     }
@@ -94,7 +94,7 @@ public class HomeControler : MonoBehaviour
         SoundManager.PlaySFX("hud_Button_Small_01");
         
         // The panel is hidden only after the shrink ends, so the close tween stays visible.
-        how_to_scroll_.DOScale(0, 0.3f).OnComplete(()=>{
+        setting_content_.DOScale(0, 0.3f).OnComplete(()=>{
             setting_panel_.gameObject.SetActive(false);
         });
 

@@ -41,7 +41,7 @@ public class LevelPage : MonoBehaviour {
     public void RefreshAllLevelObj() {//刷新
 
         #region 1.显示关卡上部的数字
-        int tmp = start_lv_;
+        int lv = start_lv_;
         int package = GameControler.Instance.FinishPackage;
         int level = GameControler.Instance.FinishLevel;
 
@@ -49,14 +49,14 @@ public class LevelPage : MonoBehaviour {
 
         foreach (GameObject item in levelList)
         {
-            item.transform.Find("Text").GetComponent<Text>().text = tmp.ToString(); 
+            item.transform.Find("Text").GetComponent<Text>().text = lv.ToString(); 
             item.transform.Find("BgImage").GetComponent<Image>().color = json_.color;
 
-            int star_num = GameControler.GetLevelStar(package_, tmp, -1);//获取关卡星数
+            int star_num = GameControler.GetLevelStar(package_, lv, -1);//获取关卡星数
             
             // A level is playable if it already has stars (-1 means none) or is the current level
             // of this package.
-            if (star_num != -1 || (package_ == package && tmp == level))
+            if (star_num != -1 || (package_ == package && lv == level))
             {
                 if (star_num == -1)
                     item.transform.Find("StarImage").gameObject.SetActive(false);
@@ -73,8 +73,8 @@ public class LevelPage : MonoBehaviour {
                 UnityEngine.UI.Button level_button = item.GetComponent<UnityEngine.UI.Button>();//获得button的组建
 
                 // The number is saved on the button because the click handler runs later, after
-                // tmp has moved on.
-                level_button.GetComponent<LevelButton>().LevelNo = tmp;//赋值
+                // lv has moved on.
+                level_button.GetComponent<LevelButton>().LevelNo = lv;//赋值
                 level_button.onClick.RemoveAllListeners();//清空所有委托函数
                 level_button.onClick.AddListener(() => {                       //增加委托函数
 
@@ -102,7 +102,7 @@ public class LevelPage : MonoBehaviour {
                 #endregion
 
                 #region 3.显示当前level颜色
-                if (package_ == package && tmp == level)
+                if (package_ == package && lv == level)
                 {
                     item.transform.Find("Text").GetComponent<Text>().color = json_.cur_font_color;
                     item.transform.Find("Text").GetComponent<Shadow>().effectColor = Color.white;
@@ -119,7 +119,7 @@ public class LevelPage : MonoBehaviour {
             }
             else
                 item.transform.Find("StarImage").gameObject.SetActive(false);
-            tmp++;
+            lv++;
         }
 
         #endregion

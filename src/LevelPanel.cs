@@ -29,11 +29,11 @@ public class LevelPanel : MonoBehaviour {
         List<GameObject> pageList = new List<GameObject>();//列表对象
 
         //加载页数
-        GameObject text = transform.Find("Scroll View/Viewport/Content/LevelPage").gameObject;
-        pageList.Add(text);
+        GameObject templatePage = transform.Find("Scroll View/Viewport/Content/LevelPage").gameObject;
+        pageList.Add(templatePage);
         // Starts at 1 because the template page in the scene is page 0.
         for (int i=1;i< pageNum;i++){ //1，2，3，4，5
-            GameObject go = Instantiate(text, text.transform.parent);
+            GameObject go = Instantiate(templatePage, templatePage.transform.parent);
             pageList.Add(go);
         }
 
@@ -50,7 +50,7 @@ public class LevelPanel : MonoBehaviour {
         RectTransform content = transform.Find("Scroll View/Viewport/Content").GetComponent<RectTransform>();
         // Content width equals page width times page count, so every page can be scrolled into
         // view.
-        content.sizeDelta = new Vector2(text.GetComponent<RectTransform>().sizeDelta.x * pageNum, content.sizeDelta.y);
+        content.sizeDelta = new Vector2(templatePage.GetComponent<RectTransform>().sizeDelta.x * pageNum, content.sizeDelta.y);
     }
 
 

@@ -39,7 +39,7 @@ public class PMDrawPathTutorialHelper : MonoBehaviour
 		{
 			yield return new WaitForSeconds(1.0f);
 
-			helperOjb = Instantiate(handMoveTpl, startObj.transform.parent) as GameObject;
+			helperOjb = Instantiate(handMoveTpl, startObj.transform.parent);
 			helperOjb.transform.position = startObj.transform.position;
 			helperOjb.GetComponentInChildren<Animator>().Play("handin", 0, 0);	
 			yield return new WaitForSeconds(1.5f);

@@ -54,7 +54,7 @@ public class PMExplainMushroomsTutorialHelper : MonoBehaviour
 					// end at once.
 					float playTimeC1 = GetAnimTime(animCalvin, "calvin_talking_01");
 					GameObject templateC = Resources.Load<GameObject>("Prefebs/speech_bubble_03");
-					helperOjb = Instantiate(templateC, obj.transform) as GameObject;
+					helperOjb = Instantiate(templateC, obj.transform);
 					yield return new WaitForSeconds(playTimeC1);
 					animCalvin.Play("talking_02", 0, 0); 
 					float playTimeC2 = GetAnimTime(animCalvin, "calvin_talking_02");
@@ -69,7 +69,7 @@ public class PMExplainMushroomsTutorialHelper : MonoBehaviour
 					animOtto.Play("talking_01", 0, 0); 
 					float playTimeO1 = GetAnimTime(animOtto, "otto_talking");
 					GameObject template = Resources.Load<GameObject>("Prefebs/speech_bubble_04");
-					helperOjb = Instantiate(template, obj.transform) as GameObject;
+					helperOjb = Instantiate(template, obj.transform);
 					yield return new WaitForSeconds(playTimeO1);
 					animOtto.Play("talking_02", 0, 0); 
 					// Both Otto phases are timed with the same "otto_talking" clip, whatever

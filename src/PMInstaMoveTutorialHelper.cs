@@ -39,7 +39,7 @@ public class PMInstaMoveTutorialHelper : MonoBehaviour
 
 		GameObject holeObj = GP.GetHoleObj();
 		GameObject template = Resources.Load<GameObject>("Prefebs/HandInOut");
-		helperOjb = Instantiate(template, holeObj.transform.parent) as GameObject;
+		helperOjb = Instantiate(template, holeObj.transform.parent);
 		helperOjb.transform.position = holeObj.transform.position;
 
 		while (GP.IsMoving)

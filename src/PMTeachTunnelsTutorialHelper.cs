@@ -36,7 +36,7 @@ public class PMTeachTunnelsTutorialHelper : MonoBehaviour
 		{
 			yield return new WaitForSeconds(1.0f);
 
-			helperOjb = Instantiate(handMoveTpl, startObj.transform.parent) as GameObject;
+			helperOjb = Instantiate(handMoveTpl, startObj.transform.parent);
 			helperOjb.transform.position = startObj.transform.position;
 			helperOjb.GetComponentInChildren<Animator>().Play("handin", 0, 0);	
 			yield return new WaitForSeconds(1.5f);
