@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 11-14: hints, rewarded ad, tutorials, cinematic and outro; the solver on every hint level file.
+// Hints, rewarded ad, tutorials, cinematic and outro; the solver on every hint level file.
 [Collection("Game")]
 public class ExtraTests
 {

@@ -207,7 +207,7 @@ public class MenuTests
         GameControler.SetLevelStar(0, 2, 1);
         GameControler.SetLevelStar(0, 3, -1);
         GC.LifeCount = 3;
-        GC.LifeRefreshTime = DateTime.Now.Ticks / 10000000 - 200;
+        GC.LifeRefreshTime = DateTime.Now.Ticks / TimeSpan.TicksPerSecond - 200;
         GC.Hints = 0;
         LevelSelectPanel lsp = Play.OpenPack(0);
         Transform list = lsp.transform.Find("LevelPanel(Clone)");
@@ -225,7 +225,7 @@ public class MenuTests
         Assert.Matches(@"^距获得下一条命还有11:[34]\d$", Txt(list, "Life/Text"));
         Assert.Equal(new[] { true, true, true, false, false }, Enumerable.Range(1, 5).Select(i => On(list, "Life/lifes/Images" + i + "/ForeImage")));
         // A refill that starts this second counts down a full 15 minutes at once.
-        GC.LifeRefreshTime = DateTime.Now.Ticks / 10000000;
+        GC.LifeRefreshTime = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
         list.Find("Life").GetComponent<Life>().Refresh();
         Assert.Equal("距获得下一条命还有15:00", Txt(list, "Life/Text"));
         Text hints = lsp.transform.Find("TopMenu/HintsButton/Text").GetComponent<Text>();

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 7-10 (play, win, fail and lives, pause) and the rules they rest on.
+// Play, win, fail and lives, pause, and the rules they rest on.
 [Collection("Game")]
 public class PlayTests
 {
@@ -70,7 +70,7 @@ public class PlayTests
         return log.ToString();
     }
 
-    static long Now => DateTime.Now.Ticks / 10000000L;
+    static long Now => DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
 
     [Fact]
     public void PlayBuildsTheBoardAndMovesTheBunnyAlongItsPath()
